@@ -586,9 +586,11 @@ namespace KRlFamilBD
             g_valueA = valueA;
             g_valueB = valueB;
             
-            // Each call creates a new channel. The previous channel is replaced without being
-            // closed.
+            // Each call creates a new channel. Once it is made, the previous one is aborted, as it
+            // may be broken.
             var serviceWrapper = new ServiceWrapper<KRlFamilBD.ServiceReference.IKRlFamilWCF>(valueA, valueB);
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = serviceWrapper.Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)

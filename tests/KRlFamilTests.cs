@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using AppServer;
@@ -58,6 +59,10 @@ public class KRlFamilTests : IDisposable
         krl.Set_Appserver("127.0.0.1", port.ToString());
         var e = Assert.Throws<COMException>(() => krl.BuscarFechaServidor());
         Assert.Equal("This session has not logged in", e.Message);
+
+        var first = (ICommunicationObject)typeof(KRlFamil).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(krl);
+        krl.Set_Appserver("127.0.0.1", port.ToString());
+        Assert.Equal(CommunicationState.Closed, first.State);
     }
 
     [Fact]
