@@ -83,15 +83,15 @@ namespace KRlFamilBD
         #region Implementacion de AppServer
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object horario, lollipop, honeycomb;
+            object result;
             try
             {
-                horario = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is returned as DBNull so the COM caller receives a Null variant
                 // rather than an Empty one.
-                if (horario == null)
+                if (result == null)
                     return DBNull.Value;
-                return horario;
+                return result;
             }
             catch (FaultException ex)
             {
@@ -103,18 +103,18 @@ namespace KRlFamilBD
                 // handled by the sibling catch blocks, so a second failure reaches the COM caller
                 // unwrapped.
                 InicializaServer();
-                lollipop = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (lollipop == null)
+                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
                     return DBNull.Value;
-                return lollipop;
+                return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                honeycomb = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (honeycomb == null)
+                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
                     return DBNull.Value;
-                return honeycomb;
+                return result;
             }
             catch (Exception e)
             {
@@ -142,14 +142,14 @@ namespace KRlFamilBD
                 lobj = new object[1];
                 lobj[0] = Params;
             }
-            object horario, lollipop, honeycomb;
+            object result;
             try
             {
-                horario = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lobj, ref OwnerData);
+                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lobj, ref OwnerData);
                 // The caller's Params is always reset to an empty string after the call. Whatever
                 // the service returned through lobj is not passed back.
                 Params = "";
-                return horario;
+                return result;
             }
             catch (FaultException ex)
             {
@@ -158,16 +158,16 @@ namespace KRlFamilBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                lollipop = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lobj, ref OwnerData);
+                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lobj, ref OwnerData);
                 Params = "";
-                return lollipop;
+                return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                honeycomb = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lobj, ref OwnerData);
+                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lobj, ref OwnerData);
                 Params = "";
-                return honeycomb;
+                return result;
             }
             catch (Exception e)
             {
