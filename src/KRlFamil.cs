@@ -20,7 +20,7 @@ namespace KRlFamilBD
     [ComVisible(true)]
     public interface IKRlFamil
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -50,8 +50,8 @@ namespace KRlFamilBD
 
         //lemamos Message para cuando el tiempo de inactividad expire
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_port;
 
         public KRlFamil()
         {
@@ -65,9 +65,9 @@ namespace KRlFamilBD
         /// </summary>
         private void InicializaServer()
         {
-            // g_valueA and g_valueB hold whatever the last Set_Appserver call received, so a
+            // g_server and g_port hold whatever the last Set_Appserver call received, so a
             // reconnect reaches the same service.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_port);
             // g_data_in is the parameter set saved by the last ProgramLogin call. Before any login
             // it is null, and the cast inside ProgramLogin leaves it null, so the service receives
             // a null array.
@@ -581,14 +581,14 @@ namespace KRlFamilBD
         /// Must run before any other call. It also stores both values so that InicializaServer can
         /// rebuild the channel after a failure.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_port = port;
             
             // Each call creates a new channel. Once it is made, the previous one is aborted, as it
             // may be broken.
-            var serviceWrapper = new ServiceWrapper<KRlFamilBD.ServiceReference.IKRlFamilWCF>(valueA, valueB);
+            var serviceWrapper = new ServiceWrapper<KRlFamilBD.ServiceReference.IKRlFamilWCF>(server, port);
             if (com != null)
                 ((IClientChannel)com).Abort();
             com = serviceWrapper.Channel;
