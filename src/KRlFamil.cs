@@ -78,7 +78,7 @@ namespace KRlFamilBD
         }
         #region Implementaciones
 
-        #region mplementaciones delphi
+        #region Implementaciones delphi
 
         #region Implementacion de AppServer
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -576,7 +576,7 @@ namespace KRlFamilBD
         #endregion Implementaciones Classes
         #endregion Implementaciones delphi
 
-        #region ayudauno
+        #region Conexion
         /// <summary>
         /// Must run before any other call. It also stores both values so that InicializaServer can
         /// rebuild the channel after a failure.
@@ -596,7 +596,7 @@ namespace KRlFamilBD
         private void OnChannelFaulted(object sender, EventArgs e)
         {
         }
-        #endregion ayudauno
+        #endregion Conexion
         #endregion Implementaciones
 
         /// <summary>
