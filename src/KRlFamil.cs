@@ -349,20 +349,20 @@ namespace KRlFamilBD
         }
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] vgConnectParameters;
+            object[] ldata;
             // Only DBNull gets the one-element placeholder. This cast runs outside the try, so an
             // invalid type escapes unwrapped.
             if (pDataIN is DBNull)
             {
-                vgConnectParameters = new object[1];
-                vgConnectParameters[0] = "";
+                ldata = new object[1];
+                ldata[0] = "";
             }
             else
-                vgConnectParameters = (object[])pDataIN;
+                ldata = (object[])pDataIN;
             try
             {
                 object[] pDataout;
-                int Regresa = com.Generic(vgConnectParameters, out pDataout);
+                int Regresa = com.Generic(ldata, out pDataout);
                 pDataOUT = pDataout;
                 return Regresa;
             }
