@@ -387,9 +387,7 @@ namespace KRlFamilBD
         {
             try
             {
-                DateTime Regresa;
-                Regresa = com.BuscarFechaServidor();
-                return Regresa;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -435,9 +433,8 @@ namespace KRlFamilBD
         {
             try
             {
-                object[] vgConnectParameters = (object[])pArrPrograma;
                 object[] pDataout;
-                com.BuscarPathProgramaArreglo(vgConnectParameters, pStParams, pStTipUsua, pStCodUsua, out pDataout);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataout);
                 pDataOUT = pDataout;
             }
             catch (FaultException ex)
@@ -461,10 +458,7 @@ namespace KRlFamilBD
         {
             try
             {
-                object[] vgConnectParameters = (object[])pDataIN;
-                int pResultado;
-                pResultado = com.GenerarRMT(vgConnectParameters);
-                return pResultado;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -487,8 +481,7 @@ namespace KRlFamilBD
         {
             try
             {
-                object[] vgConnectParameters = (object[])pDataIN;
-                com.AsignaEmpresa(vgConnectParameters);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -509,14 +502,13 @@ namespace KRlFamilBD
         }
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] ldataInDelphi, pout, dataoutToDelphi;
-            int pResultado, vlInicia, pResultadoOut;
-            string pStringOut;
+            object[] ldataInDelphi, dataoutToDelphi;
+            int pResultado;
             try
             {
                 ldataInDelphi = (object[])pDataIN;
-                pResultado = com.EjecutarSQL(ldataInDelphi, out pout, out pStError);
-                pDataOUT = pout;
+                pResultado = com.EjecutarSQL(ldataInDelphi, out dataoutToDelphi, out pStError);
+                pDataOUT = dataoutToDelphi;
                 return pResultado;
             }
             catch (FaultException ex)
@@ -527,19 +519,17 @@ namespace KRlFamilBD
             {
                 InicializaServer();
                 ldataInDelphi = (object[])pDataIN;
-                vlInicia = com.EjecutarSQL(ldataInDelphi, out dataoutToDelphi, out pStringOut);
+                pResultado = com.EjecutarSQL(ldataInDelphi, out dataoutToDelphi, out pStError);
                 pDataOUT = dataoutToDelphi;
-                pStError = pStringOut;
-                return vlInicia;
+                return pResultado;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
                 ldataInDelphi = (object[])pDataIN;
-                pResultadoOut = com.EjecutarSQL(ldataInDelphi, out dataoutToDelphi, out pStringOut);
+                pResultado = com.EjecutarSQL(ldataInDelphi, out dataoutToDelphi, out pStError);
                 pDataOUT = dataoutToDelphi;
-                pStError = pStringOut;
-                return pResultadoOut;
+                return pResultado;
             }
             catch (Exception e)
             {
@@ -550,9 +540,8 @@ namespace KRlFamilBD
         {
             try
             {
-                object[] vgConnectParameters = (object[])pDataIn;
                 object[] pDataout;
-                int returnvalue = com.DiviPol(vgConnectParameters, out pDataout, out pStError);
+                int returnvalue = com.DiviPol((object[])pDataIn, out pDataout, out pStError);
                 pDataOut = pDataout;
                 return returnvalue;
             }
